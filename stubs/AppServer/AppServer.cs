@@ -17,8 +17,7 @@ namespace AppServer
        public static void Main(string[] args)
        {
            var port = args.Length > 0 ? int.Parse(args[0]) : 8523;
-           Open(port);
-           Console.WriteLine("AppServer listening on net.tcp://127.0.0.1:" + port + "/" + typeof(IKNmPlinpWCF).Name);
+           Console.WriteLine("AppServer listening on " + Open(port).Description.Endpoints[0].Address);
            Thread.Sleep(Timeout.Infinite);
        }
 
