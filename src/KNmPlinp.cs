@@ -84,8 +84,9 @@ namespace KNmPlinpBD {
     
     #region IAppServer Members 
     /// <summary>
-    /// Forwards a delta to the server. It retries once after a communication error or timeout, with
-    /// a fresh login.
+    /// Forwards a delta to the server. It retries once after a communication error, with a fresh
+    /// login. A timeout is reported with the idle-session text and the delta is not sent again,
+    /// because the server may already have applied it.
     /// </summary>
     public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData) 
     { 
@@ -125,16 +126,7 @@ namespace KNmPlinpBD {
         } 
         catch (System.TimeoutException timeoutEx) 
         { 
-            InicializaServer(); 
-            var Result = _com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); 
-            if (Result == null) 
-            { 
-                return System.DBNull.Value; 
-            } 
-            else 
-            { 
-                return Result; 
-            } 
+            throw new COMException(timeoutEx.GetType().FullName + Message); 
         } 
         catch (Exception ex) 
         { 
@@ -372,6 +364,11 @@ namespace KNmPlinpBD {
         g_valueA = valueA; 
         g_valueB = valueB; 
         
+        // The channel being replaced is aborted, so its connection is released.
+        if (_com != null) 
+        { 
+            ((IClientChannel)_com).Abort(); 
+        } 
          _com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmPlinpWCF>(valueA, valueB).Channel;
     } 
     
@@ -705,8 +702,8 @@ namespace KNmPlinpBD {
         } 
         catch (System.ServiceModel.CommunicationException communicationEx) 
         { 
-            // Progreso, EjecutarSQL, AS_ApplyUpdates and AS_GetRecords are the only calls that
-            // also reconnect after a timeout.
+            // Progreso, EjecutarSQL and AS_GetRecords are the only calls that also reconnect after
+            // a timeout.
             InicializaServer(); 
             var Data = (object[])pDataIn; 
             object[] DataOut; 
