@@ -169,7 +169,8 @@ namespace Tests
            client.AS_Execute("Write", "UPDATE", ref parameters, ref ownerData);
            Assert.Equal("p", parameters);
 
-           // A timeout leaves it unknown whether the server applied the delta, so it is not sent again.
+           // Under Mono a server restart reaches the client as a timeout. A timeout leaves it unknown
+           // whether the server applied the delta, so it is not sent again.
            _host.Close();
            _host = AppServer.Server.Open(_port);
            var ex = Assert.Throws<COMException>(() => client.AS_ApplyUpdates("Write", new byte[] { 2 }, 0, out errorCount, ref ownerData));
