@@ -382,9 +382,9 @@ namespace KNmPlinpBD {
         { 
             g_data_in = p_data_in; 
             var arrData = (object[])p_data_in; 
-            object[] Datain; 
-            var Result = _com.ProgramLogin(arrData, out Datain, out p_txtError); 
-            p_data_out = Datain; 
+            object[] DataOut; 
+            var Result = _com.ProgramLogin(arrData, out DataOut, out p_txtError); 
+            p_data_out = DataOut; 
             return Result; 
             
         } 
@@ -429,7 +429,7 @@ namespace KNmPlinpBD {
             object[] DataOut; 
             // No retry is made here. Connection loss and timeout both surface as the idle-session
             // message, which prompts the user to sign in again.
-            var Result = _com.Generic((object[])Datain, out DataOut);
+            var Result = _com.Generic(Datain, out DataOut);
             pDataOUT = DataOut; 
             
             return Result; 
