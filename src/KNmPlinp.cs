@@ -54,7 +54,7 @@ namespace KNmPlinpBD {
     /// User-facing text sent after the exception type name when an idle session has timed out. It
     /// replaces the WCF message in those cases.
     /// </summary>
-    private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"; 
+    private String IdleSessionMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"; 
     /// <summary>
     /// Last login payload and the endpoint values. They are kept so InicializaServer can rebuild
     /// the channel and log in again without the caller.
@@ -126,7 +126,7 @@ namespace KNmPlinpBD {
         } 
         catch (System.TimeoutException timeoutEx) 
         { 
-            throw new COMException(timeoutEx.GetType().FullName + Message); 
+            throw new COMException(timeoutEx.GetType().FullName + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         { 
@@ -232,7 +232,7 @@ namespace KNmPlinpBD {
            return Result; 
        } 
        catch(System.TimeoutException ex){ 
-           throw new COMException(ex.GetType().FullName + Message); 
+           throw new COMException(ex.GetType().FullName + IdleSessionMessage); 
        } 
        catch(Exception ex){ 
            throw new COMException(ex.GetType().FullName + ex.Message); 
@@ -260,7 +260,7 @@ namespace KNmPlinpBD {
        } 
        catch (System.TimeoutException ex) 
        { 
-           throw new COMException(ex.GetType().FullName + Message); 
+           throw new COMException(ex.GetType().FullName + IdleSessionMessage); 
        } 
        catch (Exception ex) 
        { 
@@ -288,7 +288,7 @@ namespace KNmPlinpBD {
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + Message); 
+            throw new COMException(ex.GetType().FullName + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         { 
@@ -314,7 +314,7 @@ namespace KNmPlinpBD {
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + Message); 
+            throw new COMException(ex.GetType().FullName + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         { 
@@ -342,7 +342,7 @@ namespace KNmPlinpBD {
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + Message); 
+            throw new COMException(ex.GetType().FullName + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         { 
@@ -440,11 +440,11 @@ namespace KNmPlinpBD {
         } 
         catch (System.ServiceModel.CommunicationException communicationEx) 
         { 
-            throw new COMException(communicationEx.GetType().FullName + Message); 
+            throw new COMException(communicationEx.GetType().FullName + IdleSessionMessage); 
         } 
         catch (System.TimeoutException ex) 
         {
-            throw new COMException(ex.GetType().FullName + Message); 
+            throw new COMException(ex.GetType().FullName + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         { 
@@ -468,11 +468,11 @@ namespace KNmPlinpBD {
         { 
             // The methods from here to AsignaEmpresa, and also Sucursales, never reconnect. They
             // add two spaces between the type name and the text.
-            throw new COMException(communicationEx.GetType().FullName + "  " + Message); 
+            throw new COMException(communicationEx.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + "  " + Message);
+            throw new COMException(ex.GetType().FullName + "  " + IdleSessionMessage);
         } 
         catch (Exception ex) 
         { 
@@ -493,11 +493,11 @@ namespace KNmPlinpBD {
         } 
         catch (System.ServiceModel.CommunicationException communicationEx) 
         { 
-            throw new COMException(communicationEx.GetType().FullName + "  " + Message); 
+            throw new COMException(communicationEx.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + "  " + Message);
+            throw new COMException(ex.GetType().FullName + "  " + IdleSessionMessage);
         } 
         catch (Exception ex) 
         { 
@@ -520,11 +520,11 @@ namespace KNmPlinpBD {
         } 
         catch (System.ServiceModel.CommunicationException communicationEx) 
         {
-            throw new COMException(communicationEx.GetType().FullName + "  " + Message); 
+            throw new COMException(communicationEx.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + "  " + Message); 
+            throw new COMException(ex.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         {
@@ -546,11 +546,11 @@ namespace KNmPlinpBD {
         } 
         catch (System.ServiceModel.CommunicationException communicationEx) 
         { 
-            throw new COMException(communicationEx.GetType().FullName + "  " + Message); 
+            throw new COMException(communicationEx.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + "  " + Message); 
+            throw new COMException(ex.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         { 
@@ -571,11 +571,11 @@ namespace KNmPlinpBD {
         } 
         catch (System.ServiceModel.CommunicationException communicationEx) 
         { 
-            throw new COMException(communicationEx.GetType().FullName + "  " + Message); 
+            throw new COMException(communicationEx.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + "  " + Message); 
+            throw new COMException(ex.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         { 
@@ -674,11 +674,11 @@ namespace KNmPlinpBD {
         } 
         catch (System.ServiceModel.CommunicationException communicationEx) 
         { 
-            throw new COMException(communicationEx.GetType().FullName + "  " + Message); 
+            throw new COMException(communicationEx.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (System.TimeoutException ex) 
         { 
-            throw new COMException(ex.GetType().FullName + "  " + Message); 
+            throw new COMException(ex.GetType().FullName + "  " + IdleSessionMessage); 
         } 
         catch (Exception ex) 
         { 
