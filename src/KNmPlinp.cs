@@ -62,8 +62,8 @@ namespace KNmPlinpBD {
     private object g_data_in; 
     private object g_data_out; 
     private string g_Txterror; 
-    private string g_valueA; 
-    private string g_valueB; 
+    private string g_host; 
+    private string g_port; 
     /// <summary>
     /// Reconnects by replaying the last Set_Appserver and ProgramLogin calls. It relies on both
     /// having run at least once, because g_data_in is only set by ProgramLogin. A login result of 1
@@ -71,7 +71,7 @@ namespace KNmPlinpBD {
     /// </summary>
     private void InicializaServer() 
     { 
-        Set_Appserver(g_valueA, g_valueB); 
+        Set_Appserver(g_host, g_port); 
       
         // ProgramLogin reports a network failure as 0, not as an exception. A reconnect that
         // cannot reach the server does not throw here. The failure then appears on the repeated
@@ -361,8 +361,8 @@ namespace KNmPlinpBD {
     /// </summary>
     public void Set_Appserver(string valueA, string valueB) 
     { 
-        g_valueA = valueA; 
-        g_valueB = valueB; 
+        g_host = valueA; 
+        g_port = valueB; 
         
         // The channel being replaced is aborted, so its connection is released.
         if (_com != null) 
