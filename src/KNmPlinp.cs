@@ -205,19 +205,19 @@ namespace KNmPlinpBD {
     /// </summary>
     public object AS_DataRequest(string ProviderName, object Data) 
     { 
-        object[] strData; 
+        object[] arrData; 
         // Any value other than DBNull must already be an object[]. The cast runs outside the try,
         // so a wrong type escapes as InvalidCastException and is not turned into a COMException.
         if(!(Data is System.DBNull)){ 
-            strData = (object[])Data; 
+            arrData = (object[])Data; 
         }else{ 
-            strData = new object[1]; 
-            strData[0] = ""; 
+            arrData = new object[1]; 
+            arrData[0] = ""; 
         } 
 
        try 
        {
-           var Result = _com.AS_DataRequest(ProviderName, strData); 
+           var Result = _com.AS_DataRequest(ProviderName, arrData); 
            return Result; 
           
        } 
@@ -228,7 +228,7 @@ namespace KNmPlinpBD {
        catch (System.ServiceModel.CommunicationException communicationEx) 
        { 
            InicializaServer(); 
-           var Result = _com.AS_DataRequest(ProviderName, strData); 
+           var Result = _com.AS_DataRequest(ProviderName, arrData); 
            return Result; 
        } 
        catch(System.TimeoutException ex){ 
