@@ -217,8 +217,7 @@ namespace KNmPlinpBD {
 
        try 
        {
-           var Result = _com.AS_DataRequest(ProviderName, arrData); 
-           return Result; 
+           return _com.AS_DataRequest(ProviderName, arrData); 
           
        } 
        catch (System.ServiceModel.FaultException e) 
@@ -228,8 +227,7 @@ namespace KNmPlinpBD {
        catch (System.ServiceModel.CommunicationException communicationEx) 
        { 
            InicializaServer(); 
-           var Result = _com.AS_DataRequest(ProviderName, arrData); 
-           return Result; 
+           return _com.AS_DataRequest(ProviderName, arrData); 
        } 
        catch(System.TimeoutException ex){ 
            throw new COMException(ex.GetType().FullName + IdleSessionMessage); 
@@ -244,8 +242,7 @@ namespace KNmPlinpBD {
         
        try 
        { 
-           var Result = _com.AS_GetProviderNames(); 
-           return Result; 
+           return _com.AS_GetProviderNames(); 
            
        } 
        catch (System.ServiceModel.FaultException e) 
@@ -255,8 +252,7 @@ namespace KNmPlinpBD {
        catch (System.ServiceModel.CommunicationException communicationEx) 
        { 
            InicializaServer(); 
-           var Result = _com.AS_GetProviderNames(); 
-           return Result; 
+           return _com.AS_GetProviderNames(); 
        } 
        catch (System.TimeoutException ex) 
        { 
@@ -272,9 +268,8 @@ namespace KNmPlinpBD {
     { 
         try
         { 
-            var Result = _com.AS_GetParams(ProviderName, ref OwnerData); 
+            return _com.AS_GetParams(ProviderName, ref OwnerData); 
             
-            return Result; 
         } 
         catch (System.ServiceModel.FaultException e) 
         { 
@@ -283,8 +278,7 @@ namespace KNmPlinpBD {
         catch (System.ServiceModel.CommunicationException communicationEx) 
         { 
             InicializaServer(); 
-            var Result = _com.AS_GetParams(ProviderName, ref OwnerData);
-            return Result; 
+            return _com.AS_GetParams(ProviderName, ref OwnerData);
         } 
         catch (System.TimeoutException ex) 
         { 
@@ -299,8 +293,7 @@ namespace KNmPlinpBD {
     public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData) 
     {
         try { 
-            var Result = _com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData); 
-            return Result; 
+            return _com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData); 
         } 
         catch (System.ServiceModel.FaultException e) 
         { 
@@ -309,8 +302,7 @@ namespace KNmPlinpBD {
         catch (System.ServiceModel.CommunicationException communicationEx) 
         { 
             InicializaServer(); 
-            var Result = _com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-            return Result; 
+            return _com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
         } 
         catch (System.TimeoutException ex) 
         { 
@@ -457,8 +449,7 @@ namespace KNmPlinpBD {
         
         try 
         { 
-            var Result = _com.BuscarFechaServidor(); 
-            return Result; 
+            return _com.BuscarFechaServidor(); 
         } 
         catch (System.ServiceModel.FaultException e) 
         {
@@ -537,8 +528,7 @@ namespace KNmPlinpBD {
         try 
         { 
             var pDatain = (object[])pDataIN; 
-            var Result = _com.GenerarRMT(pDatain);
-            return Result; 
+            return _com.GenerarRMT(pDatain);
         } 
         catch (System.ServiceModel.FaultException e) 
         {
